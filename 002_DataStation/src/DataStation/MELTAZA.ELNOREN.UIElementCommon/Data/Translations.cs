@@ -102,7 +102,7 @@ namespace MELTAZA.ELNOREN.Data
         /// <param name="id">The id of the entry.</param>
         /// <param name="defVal">The default value.</param>
         /// <returns>Returns string value for desired entry.</returns>
-        public string GetTranslation(int id, string defVal, out bool success)
+        public string GetTranslation(int id, string defVal, ref bool success)
         {
             string ret = GetTranslation(id, out success);
             return CheckTranslation(ret, defVal);            
