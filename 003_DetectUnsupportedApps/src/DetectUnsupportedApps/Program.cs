@@ -2,11 +2,9 @@ namespace DetectUnsupportedApps
 {
     using System;
     using System.Collections.Generic;
-    using System.Configuration;
     using System.Linq;
     using System.Windows;
     using Microsoft.Win32;
-    using System.Windows.Threading;
     using System.Reflection;
     using System.IO;
     using MELTAZA.ELNOREN.Data;

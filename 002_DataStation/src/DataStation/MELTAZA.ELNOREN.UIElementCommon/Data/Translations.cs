@@ -6,13 +6,8 @@ using System.Security.Cryptography;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Linq;
-using System.Diagnostics;
-using System.Windows;
-using System.Reflection;
 using MELTAZA.ELNOREN.Tools;
-using System.Reflection.Emit;
 using System.Globalization;
-using MELTAZA.ELNOREN.Data;
 
 
 namespace MELTAZA.ELNOREN.Data

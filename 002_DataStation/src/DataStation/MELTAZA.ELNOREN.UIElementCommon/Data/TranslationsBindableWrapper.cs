@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Security.Cryptography;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Linq;
-using System.Windows;
 using System.Reflection;
 using MELTAZA.ELNOREN.Tools;
-using System.Reflection.Emit;
 
 namespace MELTAZA.ELNOREN.Data
 {

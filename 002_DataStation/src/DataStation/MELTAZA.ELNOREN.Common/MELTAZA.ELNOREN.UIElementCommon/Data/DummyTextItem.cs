@@ -1,5 +1,3 @@
-using System.ComponentModel;
-using System;
 namespace MELTAZA.ELNOREN.Data
 {
     public class DummyTextItem : ITextItem

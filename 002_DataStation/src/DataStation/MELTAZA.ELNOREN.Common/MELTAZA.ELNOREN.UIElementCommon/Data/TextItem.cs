@@ -1,11 +1,4 @@
-using System;
-using System.Security.Cryptography;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.ComponentModel;
-using System.Windows;
-using MELTAZA.ELNOREN.Tools;
-using System.Runtime.InteropServices;
-using System.Reflection.Emit;
 
 namespace MELTAZA.ELNOREN.Data
 {
