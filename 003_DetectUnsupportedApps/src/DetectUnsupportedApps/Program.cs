@@ -200,9 +200,7 @@ namespace DetectUnsupportedApps
                 string DSVersion = EvvodorKey.GetValue("DSVersion", null) as string;
                 string InstallCount = EvvodorKey.GetValue("InstallCount", null) as string;
 
-                if (
-                    ((DSVersion != null)
-                    && (InstallCount != null)))
+                if ((DSVersion != null) && (InstallCount != null))
                 {
                     if (Environment.GetCommandLineArgs().Contains("-debug"))
                         MessageBox.Show("DS6 Installation Detected - DSVersion: " + DSVersion +

@@ -218,18 +218,15 @@ namespace MELTAZA.ELNOREN.Data
         public string[] GetAvailableLanguages()
         {
             DataSet languages = OpenEncryptedXml();
-            var ret = languages.Tables[0].Columns
+            return languages.Tables[0].Columns
                 .Cast<DataColumn>()
-                .Select(currentCol => new { currentCol, currentCol.ColumnName })
-                .Where(t =>
-                    (string.Compare("textid", t.ColumnName, StringComparison.InvariantCultureIgnoreCase) != 0) &&
-                    (string.Compare("glossaryid", t.ColumnName, StringComparison.InvariantCultureIgnoreCase) != 0) &&
-                    (string.Compare("glossarytextid", t.ColumnName, StringComparison.InvariantCultureIgnoreCase) != 0)
+                .Select(currentCol => currentCol.ColumnName)
+                .Where(columnName =>
+                    (string.Compare("textid", columnName, StringComparison.InvariantCultureIgnoreCase) != 0) &&
+                    (string.Compare("glossaryid", columnName, StringComparison.InvariantCultureIgnoreCase) != 0) &&
+                    (string.Compare("glossarytextid", columnName, StringComparison.InvariantCultureIgnoreCase) != 0)
                 )
-                .Select(t => t.currentCol.ColumnName)
-                .ToList();
-
-            return ret.ToArray();
+                .ToArray();
         }
 
         public string GetDefaultLanguage()

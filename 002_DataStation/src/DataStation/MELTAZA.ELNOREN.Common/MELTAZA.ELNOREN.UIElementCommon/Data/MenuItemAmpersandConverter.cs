@@ -15,7 +15,7 @@ namespace MELTAZA.ELNOREN.Data
             {
                 val = value.ToString();
                 val = val.Replace("&&", "#DOUBLEAMP#");
-                val = val.Replace("&", "_"); ;
+                val = val.Replace("&", "_");
                 val = val.Replace("#DOUBLEAMP#", "&");
                 
             }
